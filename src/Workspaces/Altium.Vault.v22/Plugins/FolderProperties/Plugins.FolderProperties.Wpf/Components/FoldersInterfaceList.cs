@@ -1,0 +1,11 @@
+using DXP;
+
+namespace Plugins.FolderProperties.Wpf.Components
+{
+    public class FoldersInterfaceList : InterfaceList
+    {
+        public FoldersInterfaceList()
+        {
+        }
+    }
+}
