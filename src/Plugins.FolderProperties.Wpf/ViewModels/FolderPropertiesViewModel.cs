@@ -22,6 +22,7 @@ using VaultExplorer.Common.Services;
 using VaultExplorer.Common.Utils;
 using VaultExplorer.Common.Utils.ParametersCollector;
 using VaultExplorer.Common.Wpf.Extensions;
+using Window = System.Windows.Window;
 
 namespace Plugins.FolderProperties.Wpf.ViewModels
 {
@@ -535,7 +536,7 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
 
         private async Task UpdateUI(IULB_Folder folder)
         {
-            this.FolderName = this.Mode == FolderPropertyMode.Adding
+            this.FolderName = this.Mode == FolderPropertyMode.AddNew
                 ? Resources.FolderPropertiesViewModel_NewFolderName
                 : folder.GetHRID();
 
@@ -554,7 +555,7 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
                     string.Equals(e.Guid, "28E8A24F-56A4-4384-93B1-BEC0FB2687AD", StringComparison.OrdinalIgnoreCase));
             }
 
-            var namingScheme = this.Mode == FolderPropertyMode.Adding
+            var namingScheme = this.Mode == FolderPropertyMode.AddNew
                 ? "[NO ITEM NAMING SCHEME]"
                 : folder.GetNamingScheme();
 
