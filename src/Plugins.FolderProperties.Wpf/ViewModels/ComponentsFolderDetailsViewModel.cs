@@ -12,6 +12,10 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
 {
     internal class ComponentsFolderDetailsViewModel : NotifyPropertyChangedBase
     {
+        // The folder parameters that keep the chosen template and component type.
+        internal const string TemplateParameterName = "ComponentTemplate";
+        internal const string ComponentTypeParameterName = "ComponentType";
+
         private ComponentParametersCollector collector;
         private IULB_Folder folder;
         private static readonly HashSet<string> footprintsParameters = new HashSet<string>(new [] { "FootprintName", "FootprintDescription", "FootprintRevisionID"  });
@@ -66,6 +70,37 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
         
         public ObservableCollectionEx<ComponentTypeTreeItemViewModel> TypeList { get; } = new ObservableCollectionEx<ComponentTypeTreeItemViewModel>();
         public bool UseTemplates { get; }
+
+        public void Initialize(IEDMS_Vault vault, IULB_Folder folder)
+        {
+            this.vault = vault;
+            this.folder = folder;
+            folderParameterDefaultDictionary = folder.GetFolderParameters()
+                .OfType<IULB_FolderParameter>()
+                .ToDictionary(p => p.GetHRID(), p => p.GetDefaultValue());
+            folderParameterDefaultDictionary.TryGetValue(TemplateParameterName, out var templateGuid);
+            folderParameterDefaultDictionary.TryGetValue(ComponentTypeParameterName, out var componentType);
+
+            var templates = UseTemplates ? LoadTemplates().EmptyIfNull() : Enumerable.Empty<IULB_ItemRevision>();
+            TemplateList = new[] { TemplateItemData.NoneItem }
+                .Concat(templates.Select(r => new TemplateItemData { Guid = r.GetGUID(), Hrid = r.GetHRID(), Description = r.GetDescription(), Revision = r }))
+                .ToList();
+            SelectedTemplateItem = TemplateList.FirstOrDefault(t => t.Guid == templateGuid) ?? TemplateItemData.NoneItem;
+
+            foreach (var componentTypeInfo in ComponentTypesProvider.GetComponentTypes(vault))
+                TypeList.Add(new ComponentTypeTreeItemViewModel(componentTypeInfo));
+
+            IEnumerable<ComponentTypeTreeItemViewModel> WithChildren(IEnumerable<ComponentTypeTreeItemViewModel> items) =>
+                items.SelectMany(item => new[] { item }.Concat(WithChildren(item.Children)));
+            SelectedTypeItem = WithChildren(TypeList).FirstOrDefault(t => t.Model.Value == componentType);
+
+            visibleParameters = VisibilityParametersProvider.GetVisibleParameters(vault, folder);
+            collector = new ComponentParametersCollector(vault);
+            collector.OnComplete += Collector_OnComplete;
+            IsConfigParamsEnable = VisibilityParametersProvider.GetConfigureVisibilityOnAdd(vault, folder);
+
+            HasChanges = false;
+        }
 
         private void Collector_OnComplete(object sender, System.EventArgs e)
         {

@@ -511,6 +511,19 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
             this.ApplyTemplateAndParametersVisibility();
         }
 
+        private void ApplyTemplateAndParametersVisibility()
+        {
+            var details = this.ComponentsFolderDetailsViewModel;
+            if (details == null)
+            {
+                return;
+            }
+
+            this.AddFolderParameter(this.Vault, this.Folder, ComponentsFolderDetailsViewModel.TemplateParameterName, details.SelectedTemplateItem?.Guid ?? string.Empty);
+            this.AddFolderParameter(this.Vault, this.Folder, ComponentsFolderDetailsViewModel.ComponentTypeParameterName, details.SelectedTypeItem?.Model.Value ?? string.Empty);
+            this.ApplyParametersVisibility();
+        }
+
         private void ApplyParametersVisibility()
         {
             VisibilityParametersProvider.RemoveAllVisibilityParamters(this.Vault, this.Folder);
