@@ -1,5 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.Grid;
+using Plugins.FolderProperties.Wpf.ViewModels;
 
 namespace Plugins.FolderProperties.Wpf.Views
 {
@@ -8,6 +10,11 @@ namespace Plugins.FolderProperties.Wpf.Views
         public ComponentsFolderDetailsView()
         {
             InitializeComponent();
+        }
+
+        private void TypeTree_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            ((ComponentsFolderDetailsViewModel)DataContext).SelectedTypeItem = e.NewValue as ComponentTypeTreeItemViewModel;
         }
 
         private void CustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
