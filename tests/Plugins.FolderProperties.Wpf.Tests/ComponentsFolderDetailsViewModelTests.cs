@@ -58,7 +58,7 @@ namespace Plugins.FolderProperties.Wpf.Tests
 
             Assert.Equal(new[] { "Capacitor", "Resistor" }, viewModel.TypeList.Select(t => t.DisplayValue));
             Assert.Equal("Ceramic", Assert.Single(viewModel.TypeList[0].Children).DisplayValue);
-            Assert.Equal("Ceramic", viewModel.SelectedTypeItem.DisplayValue);
+            Assert.Same(viewModel.TypeList[0].Children.Single(), viewModel.SelectedTypeItem);
             Assert.Same(ComponentsFolderDetailsViewModel.TemplateItemData.NoneItem, viewModel.SelectedTemplateItem);
         }
 

@@ -10,7 +10,7 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
         {
             Model = model;
             DisplayValue = model.Value;
-            Children = model.SubValues.Select(x=> new ComponentTypeTreeItemViewModel(x));
+            Children = model.SubValues.Select(x=> new ComponentTypeTreeItemViewModel(x)).ToList();
 
         }
 
