@@ -131,7 +131,7 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
             {
                 var selectedItem = this.SelectedFolderType;
 
-                string folderTypeGuid = selectedItem.Guid;
+                string folderTypeGuid = selectedItem?.Guid ?? this.Folder.GetFolderTypeGUID();
                 string hrid = this.FolderName.Trim();
                 string description = string.IsNullOrEmpty(this.FolderDescription)
                                     ? string.Empty
@@ -157,7 +157,8 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
         {
             get
             {
-                var folder = this.FolderTypeList?.FirstOrDefault();
+                var folder = this.FolderTypeList?.FirstOrDefault(e =>
+                    string.Equals(e.Guid, this.Folder?.GetFolderTypeGUID(), StringComparison.OrdinalIgnoreCase));
                 if (folder == null)
                 {
                     return false;
@@ -475,7 +476,7 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
         {
             var selectedItem = this.SelectedFolderType;
 
-            string folderTypeGuid = selectedItem.Guid;
+            string folderTypeGuid = selectedItem?.Guid ?? this.Folder.GetFolderTypeGUID();
             string hrid = this.FolderName.Trim();
             string description = string.IsNullOrEmpty(this.FolderDescription) ? string.Empty : this.FolderDescription.Trim();
             string namingScheme = string.IsNullOrEmpty(this.SelectedNamingScheme) ? string.Empty : this.SelectedNamingScheme.Trim();
