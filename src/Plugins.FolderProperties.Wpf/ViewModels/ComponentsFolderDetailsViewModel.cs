@@ -108,8 +108,8 @@ namespace Plugins.FolderProperties.Wpf.ViewModels
 
             var list = parameters
                 .Select(s => s.ParseParameter())
-                .Where(@as => !IsParamShouldBeIgnored(@as.Key))
-                .Select(by => CreateParameterModel(by.Key))
+                .Where(parameter => !IsParamShouldBeIgnored(parameter.Key))
+                .Select(parameter => CreateParameterModel(parameter.Key))
                 .ToList();
 
             // "Comment" is currently used as the actual display name in components. Add it if it hasn't been already
